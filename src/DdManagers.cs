@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>
+/// Start and Update are empty, so this component has no runtime effect.
+/// </summary>
+public class DdManagers : MonoBehaviour
+{
+  void Start ()
+  {
+		
+	}
+	
+  void Update ()
+  {
+		
+	}
+}
