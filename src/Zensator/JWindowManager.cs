@@ -153,7 +153,7 @@ namespace Zensator
 
         public T FindWindow<T>() where T : JWindow_base
         {
-            return default(T);
+            return BaseCanvas.GetComponentInChildren<T>(true);
         }
 
         public async Task<T> FindWindowAsync<T>() where T : JWindow_base

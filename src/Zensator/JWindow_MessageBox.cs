@@ -15,6 +15,12 @@ namespace Zensator
         public Button _button_yes;
         public Button _button_no;
 
+        public override void Awake()
+        {
+            base.Awake();
+            _button_yes.onClick.AddListener(OnClick_Yes);
+            _button_no.onClick.AddListener(OnClick_No);
+        }
 
         // MessageBox를 보여줄 때는 Window를 띄우지 않고 Window의 창만 보여준다.
         public static void OpenMessageBox()

@@ -1,4 +1,3 @@
-using Zensator.Cs;
 using System.IO;
 using UnityEngine;
 

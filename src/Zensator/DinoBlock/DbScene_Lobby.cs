@@ -190,7 +190,7 @@ namespace Zensator.DinoBlock
         public void Update()
         {
             // Click-to-move works only with no window open and the click not over UI.
-            if (CurrentState == eLobbySceneState.None && Input.GetMouseButtonDown(0) && !InputArrangement.IsPointerOverUIObject())
+            if (CurrentState == eLobbySceneState.None && Input.GetMouseButtonDown(0) && !JUtil.IsPointerOverUIObject(Input.mousePosition))
             {
                 RaycastHit hit;
                 // Hits only the Grid layer; the ray has no distance limit.

@@ -1,6 +1,5 @@
 using DG.Tweening;
 using Zensator;
-using Zensator.Cs;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -89,6 +88,7 @@ namespace Zensator.DinoBlock
       // expected to toggle.
       PauseClose.onClick.AddListener(() => { JSoundManager.Instance.PlayEffect2("Click"); JEventHandler.ExecuteEvent("PauseTimer"); Popup_Pause.SetActive(false); });
       PauseButton.onClick.AddListener(() => { JSoundManager.Instance.PlayEffect2("Click"); JEventHandler.ExecuteEvent("PauseTimer"); Popup_Pause.SetActive(true); });
+      FeedBack_WrongCloseButton.onClick.AddListener(() => { JSoundManager.Instance.PlayEffect2("Click"); FeedBack_Popup.SetActive(false); });
     }
 
     public void OnEnable()
