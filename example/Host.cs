@@ -87,6 +87,11 @@ public static class Host
         {
             Console.WriteLine($"Bad command: {line}");
         }
+        catch (Exception e)
+        {
+            // As the engine's event system does, an exception in a handler is logged and the game goes on.
+            Debug.LogException(e);
+        }
         return !Engine.QuitRequested;
     }
 

@@ -189,7 +189,7 @@ public static class SceneBuilder
         for (int i = 0; i < 6; i++)
         {
             select.StageButtons[i] = Btn($"Btn_Stage{i + 1}", select.transform, 210 + i * 300, 540, $"Stage {i + 1}");
-            var stars = Add<Level_Stars>(Node($"Stars{i + 1}", select.StageButtons[i].transform, 210 + i * 300, 460));
+            var stars = select.Level_Stars[i] = Add<Level_Stars>(Node($"Stars{i + 1}", select.StageButtons[i].transform, 210 + i * 300, 460));
             stars.star_fill = fill;
             stars.star_empty = empty;
             stars.star_image = Enumerable.Range(0, 3).Select(s => Img($"Star{s + 1}", stars.transform, 170 + i * 300 + s * 40, 460, 36, 36)).ToArray();
@@ -206,7 +206,7 @@ public static class SceneBuilder
         for (int i = 0; i < 4; i++)
         {
             play.Button_Answers[i] = Btn($"Btn_Answer{i + 1}", play.transform, 360 + i * 400, 400);
-            play.Text_Answers[i] = play.Button_Answers[i].GetComponentInChildren<Text>();
+            play.Text_Answers[i] = play.Button_Answers[i].GetComponentInChildren<Text>(true);
         }
         play._Hit_Button = Btn("Btn_Hint", play.transform, 1700, 700, "Hint");
         play.Popup_Hint = Node("Popup_Hint", play.transform, 960, 600);
@@ -225,6 +225,7 @@ public static class SceneBuilder
         play.SuccessIndex = Txt("Text_SuccessIndex", play.FeedBack_Wrong.transform, 960, 700);
         play.FeedBack_WrongCloseButton = Btn("Btn_WrongClose", play.FeedBack_Wrong.transform, 960, 540, "Try again");
         play._Tuto = Node("Tutorial", play.transform, 960, 540);
+        foreach (var popup in new[] { play.Popup_Hint, play.Popup_Pause, play.FeedBack_Popup }) popup.SetActive(false);
 
         var timer = quiz._timer = Add<UI_Timer>(Node("Timer", play.transform, 960, 1000));
         timer._text_time = Txt("Text_Time", timer.transform, 960, 1000);
