@@ -37,10 +37,10 @@ namespace Zensator.DinoBlock
         public Data_Cell GetNearNeighborCell(Vector3 targetPos) {
             Vector3[] _poss = new Vector3[4]
             {
-                _pos + new Vector3(-1, 1, 0),
-                _pos + new Vector3(1, 1, 0),
-                _pos + new Vector3(1, -1, 0),
-                _pos + new Vector3(-1, -1, 0),
+                _pos + new Vector3(-1, 0, 1),
+                _pos + new Vector3(1, 0, 1),
+                _pos + new Vector3(1, 0, -1),
+                _pos + new Vector3(-1, 0, -1),
             };
 
             Data_Cell result = null;
