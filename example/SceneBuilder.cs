@@ -233,8 +233,8 @@ public static class SceneBuilder
 
         var result = quiz._window_Result = Window<DbWindow_QuizResult>("Window_QuizResult", go.transform);
         result.RewardRoot = Node("RewardRoot", result.transform, 960, 400).transform;
-        for (int i = 0; i < 5; i++) Img($"Reward{i + 1}", result.RewardRoot, 760 + i * 100, 400, 80, 80);
-        result.BonusBlock = Img("BonusBlock", result.transform, 1300, 400, 80, 80);
+        for (int i = 0; i < 25; i++) Img($"Reward{i + 1}", result.RewardRoot, 560 + i % 9 * 100, 480 - i / 9 * 90, 80, 80);
+        result.BonusBlock = Img("BonusBlock", result.transform, 1560, 480, 80, 80);
         result.BonusBlock.gameObject.SetActive(false);
         result.UserName = Txt("Text_UserName", result.transform, 960, 900);
         result.QuziRank = Txt("Text_Rank", result.transform, 960, 840);

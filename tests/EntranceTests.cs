@@ -20,6 +20,7 @@ public class EntranceTests
         Assert.False(fade.FadeImageCanvas.enabled);
         Assert.True(fade._fade_image.color.a < 0.01f);
         Assert.Equal("아무개", DbNetDataCenter.User.Name);
+        Assert.Equal(600, DbRoot.Instance._quiz_dic.Count);
         Assert.Equal(600, DataInfoManager.Instance._quiz_dic.Count);
         Assert.False(((DbScene_Enterance)JScene.Current).SelectClass.activeSelf);
     }

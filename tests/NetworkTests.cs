@@ -95,7 +95,7 @@ public class NetworkTests
         Assert.StartsWith("POST /api/m multipart/form-data; boundary=", multi[0]);
         Assert.Contains("Bnd123", multi[0]);
         Assert.StartsWith("--Bnd123", multi[1]);
-        Assert.Contains("name=a\r\nContent-Type: text/plain; charset=utf-8\r\n\r\none\r\n", multi[1]);
+        Assert.Contains("Content-Type: text/plain; charset=utf-8\r\nContent-Disposition: form-data; name=a\r\n\r\none\r\n", multi[1]);
         Assert.Contains("filename=f.txt", multi[1]);
         Assert.Contains("\r\n\r\ntwo\r\n", multi[1]);
         multi = Echoed(game, JUnityWebRequest.SendWebMessageText(M.Post, "m", sections));
@@ -103,7 +103,8 @@ public class NetworkTests
         Assert.Contains("\r\n\r\none\r\n", multi[1]);
 
         Assert.Equal(new[] { "PUT /api/u application/octet-stream", "hi" }, Echoed(game, JUnityWebRequest.SendWebMessageText(M.Put, "u", (object)"hi")));
-        Assert.Equal(("PUT /api/u application/octet-stream", "raw"), Wait(game, JUnityWebRequest.SendWebMessage<string>(M.Put, "u", Encoding.UTF8.GetBytes("raw"))));
+        var (put, five) = Wait(game, JUnityWebRequest.SendWebMessage<int[]>(M.Put, "u", Encoding.UTF8.GetBytes("[5]")));
+        Assert.Equal(("PUT /api/u application/octet-stream", 5), (put, five[0]));
 
         var req = UnityWebRequest.Get(JWebBase.BaseUrl + "/err");
         var handler = Wait(game, JUnityWebRequest.SendWebRequest(req));
@@ -157,7 +158,7 @@ public class NetworkTests
         JWebBase.BaseUrl = url + "/api";
         Assert.ThrowsAny<JsonException>(() => Wait(game, JWebRequest.SendWebMessage(M.Get, "x")));
         var (msg, data) = Wait(game, JWebRequest.SendWebMessage<int[]>(M.Get, "x"));
-        Assert.Contains("OK", msg);
+        Assert.StartsWith("Unexpected character", msg);
         Assert.Null(data);
 
         var own = new Listener();

@@ -19,7 +19,7 @@ public sealed class TestGame : IDisposable
     public readonly GameServer Server;
     readonly TextWriter _console = Console.Out;
 
-    public TestGame(bool server = true, bool build = true)
+    public TestGame(bool server = true, bool build = true, string prefs = null)
     {
         Engine.Reset();
         Console.SetOut(Log);
@@ -28,7 +28,7 @@ public sealed class TestGame : IDisposable
         DataInfoManager.Instance = null;
         NetworkManager.isLogin = false;
         DbNetDataCenter.IsManagerMode = false;
-        PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), $"prefs-{Guid.NewGuid():N}.json");
+        PlayerPrefs.FilePath = prefs ?? Path.Combine(Path.GetTempPath(), $"prefs-{Guid.NewGuid():N}.json");
         UnityEngine.Random.InitState(7);
         Server = GameServer.Start(0);
         JWebBase.BaseUrl = Server.BaseUrl;

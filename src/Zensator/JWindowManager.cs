@@ -206,12 +206,14 @@ namespace Zensator
         {
             // fun_next runs only while the screen is covered, so its changes are not seen; total
             // time is twice duration plus 0.5 s, e.g. 2.5 s for duration 1.
+            FadeImageCanvas.enabled = true;
             _fade_image.gameObject.SetActive(true);
             yield return this.FadeImage(false, duration);
             fun_next();
             yield return new WaitForSeconds(.5f);
             yield return this.FadeImage(true, duration);
             _fade_image.gameObject.SetActive(false);                    //겹쳐있던 점 해제
+            FadeImageCanvas.enabled = false;
         }
 
         public System.Collections.IEnumerator corotuine_fadeIn(float duration)
