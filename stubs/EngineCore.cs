@@ -247,7 +247,6 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive = false) => _gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => _gameObject.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => _gameObject.GetComponentInParent<T>();
-        public void SendMessage(string methodName, object value = null) => _gameObject.SendMessage(methodName, value);
     }
 
     public class Behaviour : Component
@@ -383,8 +382,6 @@ namespace UnityEngine
         {
             for (int i = 0; i < frames && !QuitRequested; i++) Step();
         }
-
-        public static void RunSeconds(float seconds) => RunFrames((int)Math.Ceiling(seconds / FrameTime - 1e-3));
 
         public static void Reset()
         {
@@ -573,8 +570,6 @@ namespace UnityEngine
     {
         public static float time { get; internal set; }
         public static float deltaTime => Engine.FrameTime;
-        public static float unscaledDeltaTime => Engine.FrameTime;
-        public static float realtimeSinceStartup => time;
         public static int frameCount { get; internal set; }
     }
 
@@ -589,7 +584,6 @@ namespace UnityEngine
     public static class Application
     {
         public static event Action lowMemory;
-        public static bool isPlaying => true;
         /// <summary>Ends the host's loop.</summary>
         public static void Quit() => Engine.QuitRequested = true;
         /// <summary>Host side: the operating system reports low memory.</summary>
@@ -610,7 +604,6 @@ namespace UnityEngine
             all[key] = value;
             System.IO.File.WriteAllText(FilePath, Newtonsoft.Json.JsonConvert.SerializeObject(all));
         }
-        public static void DeleteAll() => System.IO.File.Delete(FilePath);
     }
 
     public class TextAsset : Object

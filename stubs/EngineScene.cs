@@ -256,7 +256,6 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        public bool enabled = true;
         public Material sharedMaterial = new Material { name = "Default-Material" };
         public Material material { get => sharedMaterial; set => sharedMaterial = value; }
         /// <summary>A unit cube mesh: the bounds follow the position and scale.</summary>
@@ -294,8 +293,6 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        public AudioClip clip;
-        public float volume = 1f;
         public int priority = 128;
         public void PlayOneShot(AudioClip clip, float volumeScale = 1f) => Console.WriteLine($"[Sound] {clip.name}");
     }
@@ -305,7 +302,6 @@ namespace UnityEngine
     public class CanvasGroup : Component
     {
         public float alpha = 1f;
-        public bool interactable = true, blocksRaycasts = true;
     }
 
     /// <summary>Mouse state set by the host between frames; the pressed and released flags last one frame.</summary>

@@ -8,7 +8,6 @@ using UnityEngine.EventSystems;
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
 
     public abstract class UnityEventBase { }
 
@@ -21,17 +20,6 @@ namespace UnityEngine.Events
         public void Invoke()
         {
             foreach (var l in _listeners.ToArray()) l?.Invoke();
-        }
-    }
-
-    public class UnityEvent<T0> : UnityEventBase
-    {
-        private readonly List<UnityAction<T0>> _listeners = new List<UnityAction<T0>>();
-        public void AddListener(UnityAction<T0> call) => _listeners.Add(call);
-        public void RemoveAllListeners() => _listeners.Clear();
-        public void Invoke(T0 arg)
-        {
-            foreach (var l in _listeners.ToArray()) l(arg);
         }
     }
 }
