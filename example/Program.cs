@@ -1,6 +1,6 @@
 // The start: builds the scene, starts the stand-in game server, runs the frame loop and reads typed commands.
 // Options: --port N (the stand-in server's port; 0, the default, picks a free one) or the environment variable
-// DINO_SERVER_PORT; --no-server runs without it, so the login fails.
+// GAME_SERVER_PORT; --no-server runs without it, so the login fails.
 using System;
 using StandIns;
 using UnityEngine;
@@ -10,7 +10,7 @@ public static class Program
 {
     public static int Main(string[] args)
     {
-        int port = int.TryParse(Environment.GetEnvironmentVariable("DINO_SERVER_PORT"), out var p) ? p : 0;
+        int port = int.TryParse(Environment.GetEnvironmentVariable("GAME_SERVER_PORT"), out var p) ? p : 0;
         int at = Array.IndexOf(args, "--port");
         if (at >= 0) port = int.Parse(args[at + 1]);
         GameServer server = null;

@@ -100,7 +100,7 @@ public static class SceneBuilder
         var go = Node("DbScene_Enterance", parent, 960, 540);
         go.SetActive(false);
         var scene = Add<DbScene_Enterance>(go);
-        Txt("Text_Title", go.transform, 960, 800, "Dino Block");
+        Txt("Text_Title", go.transform, 960, 800, "Block Quiz");
         scene.GameStart = Btn("Btn_GameStart", go.transform, 960, 500, "Start");
         scene.GameExit = Btn("Btn_GameExit", go.transform, 960, 400, "Exit");
         scene.SelectClass = Node("SelectClass", go.transform, 960, 300);
