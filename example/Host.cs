@@ -6,6 +6,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Zensator;
+using Zensator.DinoBlock;
 
 public static class Host
 {
@@ -75,6 +76,10 @@ public static class Host
                 case "show":
                     foreach (var text in GameObject.FindObjectsOfType<Text>())
                         Console.WriteLine($"  {Path(text.transform)}: {text.text}");
+                    foreach (var image in GameObject.FindObjectsOfType<Image>().Where(i => i.sprite != null))
+                        Console.WriteLine($"  {Path(image.transform)}: [{image.sprite.name}]");
+                    foreach (var t in GameObject.FindObjectsOfType<Transform>().Where(t => t.GetComponent<BathObject>() != null || t.GetComponent<Character>() != null))
+                        Console.WriteLine($"  {Path(t)}: at {t.position} facing {(int)Math.Round(t.eulerAngles.y) % 360}");
                     break;
                 case "quit":
                     return false;

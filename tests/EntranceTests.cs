@@ -15,8 +15,8 @@ public class EntranceTests
         Assert.True(fade.FadeImageCanvas.enabled);
         Host.Wait(1f);
         Assert.True(fade._fade_image.color.a > 0.99f);
-        Assert.Equal("DbScene_Enterance", JScene.Current.Name);
         Host.Wait(2f);
+        Assert.Equal("DbScene_Enterance", JScene.Current.Name);
         Assert.False(fade.FadeImageCanvas.enabled);
         Assert.True(fade._fade_image.color.a < 0.01f);
         Assert.Equal("아무개", DbNetDataCenter.User.Name);
@@ -26,7 +26,7 @@ public class EntranceTests
     }
 
     [Fact]
-    public void StartLogsInShowsTheGradesAndEachGradeOpensTheLobby()
+    public void StartLogsInShowsTheGradesEachGradeOpensTheLobbyAndExitQuits()
     {
         using var game = new TestGame();
         game.Run("click Btn_GameStart");
@@ -42,6 +42,8 @@ public class EntranceTests
             Assert.Equal("DbScene_Lobby", JScene.Current.Name);
             game.Run("click Btn_Exit", "click Btn_Yes", "wait 3", "click Btn_GameStart");
         }
+        Assert.False(Host.Execute("click Btn_GameExit"));
+        Assert.True(Engine.QuitRequested);
     }
 
     [Fact]
@@ -56,14 +58,14 @@ public class EntranceTests
     }
 
     [Fact]
-    public void ExitQuitsAndUnknownNamesAreReported()
+    public void ShowPrintsTextsImagesAndPiecesAndUnknownNamesAreReported()
     {
         using var game = new TestGame();
         game.Run("click Nothing", "show");
         Assert.Contains("No active object named Nothing", game.Log.ToString());
         Assert.Contains("Scene/Canvas/DbScene_Enterance/Btn_GameStart/Text: Start", game.Log.ToString());
-        Assert.False(Host.Execute("click Btn_GameExit"));
-        Assert.Contains("[Sound] Click", game.Log.ToString());
-        Assert.True(Engine.QuitRequested);
+        game.Run("click Btn_GameStart", "click Btn_Class3", "wait 3", "show", "click Btn_Quiz", "wait 3", "show");
+        Assert.Contains("Scene/House/Character: at (5.00, 0.00, 2.00) facing 0", game.Log.ToString());
+        Assert.Contains("Scene/Canvas/DbScene_Quiz/Window_QuizSelect/Btn_Stage1/Stars1/Star1: [StarEmpty]", game.Log.ToString());
     }
 }

@@ -119,6 +119,7 @@ public class FrameworkComponentTests
     {
         using var game = new TestGame(build: false);
         var assets = Off("Assets");
+        assets.transform.position = new Vector3(30, 0, 40);
         var template = Off("Chair", assets.transform);
         var model = new GameObject("Model", typeof(MeshRenderer)).transform;
         model.SetParent(template.transform);

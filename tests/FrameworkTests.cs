@@ -93,6 +93,9 @@ public class FrameworkTests
         wm.CloseWindow(window);
         Engine.Step();
         Assert.True(!go.activeSelf && window == wm.FindWindow<JWindow_Loading>());
+        wm.CloseWindow<JWindow_Loading>();
+        Engine.Step();
+        Assert.Null(wm.FindWindow<JWindow_Loading>());
 
         var fade = wm._fade_image;
         foreach (var run in new Action<float, Action>[] { wm.FadeOutIn, wm.FadeOutIn2 })

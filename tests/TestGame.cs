@@ -26,6 +26,7 @@ public sealed class TestGame : IDisposable
         typeof(DataInfoManager).GetField("_is_load", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         typeof(DbRoot).GetProperty("IsLoad").SetValue(null, false);
         DataInfoManager.Instance = null;
+        Zensator.JScene.Current = null;
         NetworkManager.isLogin = false;
         DbNetDataCenter.IsManagerMode = false;
         PlayerPrefs.FilePath = prefs ?? Path.Combine(Path.GetTempPath(), $"prefs-{Guid.NewGuid():N}.json");

@@ -139,17 +139,18 @@ namespace Zensator
         }
 
         /// <summary>
-        /// World bounds of every renderer under go; an empty box at its position when it has none.
+        /// Bounds of every renderer under go, centred in go's own space (world size); an empty box at its origin when it has none.
         /// </summary>
         public static Bounds FindBoundingBox(GameObject go)
         {
             var renderers = go.GetComponentsInChildren<Renderer>();
             if (renderers.Length == 0)
-                return new Bounds(go.transform.position, Vector3.zero);
+                return new Bounds(Vector3.zero, Vector3.zero);
 
             var bounds = renderers[0].bounds;
             foreach (var r in renderers.Skip(1))
                 bounds.Encapsulate(r.bounds);
+            bounds.center = go.transform.InverseTransformPoint(bounds.center);
             return bounds;
         }
 

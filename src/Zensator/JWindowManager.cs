@@ -149,6 +149,8 @@ namespace Zensator
             // disable
             if (false == destroy)
                 window.gameObject.SetActive(false);
+            else
+                Destroy(window.gameObject);
         }
 
         public T FindWindow<T>() where T : JWindow_base
