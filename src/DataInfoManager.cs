@@ -43,7 +43,7 @@ public class DataInfoManager : MonoBehaviour
     public static void Initialize()
     {
         if (Instance == null)
-            Instance = new DataInfoManager();
+            Instance = new GameObject(nameof(DataInfoManager)).AddComponent<DataInfoManager>();
 
         Instance.LoadDatas();
     }

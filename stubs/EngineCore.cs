@@ -22,7 +22,8 @@ namespace UnityEngine
         private string _name;
         public virtual string name { get => _name; set => _name = value; }
 
-        internal static bool Alive(Object o) => (object)o != null && !o._destroyed;
+        /// <summary>A component made with `new`, outside any object, is not alive either, as in the engine.</summary>
+        internal static bool Alive(Object o) => (object)o != null && !o._destroyed && !(o is Component c && c._gameObject is null);
         public static bool operator ==(Object a, Object b)
         {
             if ((object)a == null || (object)b == null) return !Alive(a) && !Alive(b);
@@ -35,6 +36,7 @@ namespace UnityEngine
         public override string ToString() => name;
 
         public static void Destroy(Object obj) => Engine.Destroy(obj);
+        public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
 
         public static T Instantiate<T>(T original) where T : Object
         {
@@ -462,7 +464,7 @@ namespace UnityEngine
             if (Object.Alive(obj) && !_toDestroy.Contains(obj)) _toDestroy.Add(obj);
         }
 
-        private static void DestroyNow(Object obj)
+        internal static void DestroyNow(Object obj)
         {
             if (!Object.Alive(obj)) return;
             if (obj is GameObject go)

@@ -45,7 +45,7 @@ namespace UnityEngine.Networking
         public string contentType { get; }
     }
 
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
 
@@ -87,6 +87,8 @@ namespace UnityEngine.Networking
         public static UnityWebRequest Put(string url, string bodyData) => Put(url, Encoding.UTF8.GetBytes(bodyData));
         public static UnityWebRequest Put(string url, byte[] bodyData) =>
             new UnityWebRequest(url, HttpMethod.Put, Raw(bodyData, "application/octet-stream"));
+
+        public void Dispose() => _content?.Dispose();
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {

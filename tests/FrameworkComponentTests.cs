@@ -93,11 +93,10 @@ public class FrameworkComponentTests
         camera.SetActive(true);
         Assert.Same(view, DbCameraController_House.Instance);
         var actor = new GameObject("Actor").AddComponent<DbMainActor>();
-        actor.RotSpeed = 10;
         new GameObject("Box", typeof(BoxCollider)).transform.position = new Vector3(0, 0, 5);
 
         Drag(0, 960, 963);
-        Assert.True(actor.transform.rotation == Quaternion.Euler(0, 30, 0));
+        Assert.True(actor.transform.rotation == Quaternion.Euler(0, 5, 0));
         actor.ResetRotation();
         Drag(0, 100, 110);
         Assert.True(actor.transform.rotation == Quaternion.identity);
@@ -123,7 +122,7 @@ public class FrameworkComponentTests
         var template = Off("Chair", assets.transform);
         var model = new GameObject("Model", typeof(MeshRenderer)).transform;
         model.SetParent(template.transform);
-        model.localPosition = new Vector3(0, 1, 0);
+        model.localPosition = new Vector3(0.5f, 1, 0);
         model.localScale = new Vector3(1, 2, 1);
         var chair = template.AddComponent<DbFurniture>();
         assets.AddComponent<DbAssetManager>();
@@ -138,6 +137,9 @@ public class FrameworkComponentTests
         Near(new Vector3(2, 0, 3), placed.transform.localPosition);
         Near(new Vector3(0, 1, 0), placed.BoundingBox.center);
         Near(new Vector3(1, 2, 1), placed.BoundingBox.size);
+        placed.AttachModel(new GameObject("Cushion", typeof(MeshRenderer)), false);
+        Engine.Step();
+        Near(new Vector3(1, 2.5f, 1), placed.GetComponent<BoxCollider>().size);
         Assert.Same(assets.transform, Place(chair, Vector3.zero, Quaternion.identity).transform.parent);
         for (int i = 0; i < 8; i++)
         {

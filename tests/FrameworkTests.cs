@@ -219,11 +219,16 @@ public class FrameworkTests
         target.position = new Vector3(0, -1, 11);
         Engine.Step();
         Set(world, "_fadeDistance", 10f);
+        Set(overlay, "_fadeDistance", 10f);
         Engine.Step();
         Assert.Equal((0.5f, true), (mirror.GetComponent<CanvasGroup>().alpha, mirror.gameObject.activeSelf));
+        Assert.Equal(0.5f, flat.GetComponent<CanvasGroup>().alpha);
         target.position = new Vector3(0, -1, 5);
         Engine.RunFrames(2);
         Assert.Equal((0f, false), (upright.GetComponent<CanvasGroup>().alpha, upright.gameObject.activeSelf));
+        target.position = new Vector3(0, -1, 11);
+        Engine.Step();
+        Assert.True(upright.gameObject.activeSelf && flat.gameObject.activeSelf);
 
         Assert.True(world.RemoveHud(mirror) && !world.RemoveHud(null) && world.GetHud(0) == upright);
         flat.Destroy();
@@ -283,6 +288,7 @@ public class FrameworkTests
         using var game = new TestGame(build: false);
         DataInfoManager.Initialize();
         var data = DataInfoManager.Instance;
+        Assert.True(data != null);
         var quiz = data._quiz_dic[31001];
         Assert.Equal(("<color=#ff0000ff>88 + 2</color> = ?", "90"), (quiz._quiz_content, quiz._quiz_examples[quiz._answer_index]));
         var table = data._furniture_dic["1002"];

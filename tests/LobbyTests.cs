@@ -134,6 +134,11 @@ public class LobbyTests
         Assert.True(TestGame.Find<DbListItem_Furniture>("Furniture_1001").IsMake);
         game.Run("click Furniture_1002");
         Assert.True(Shown("Text_Warning"));
+
+        game.Run("click Furniture_1001");
+        DbNetDataCenter.User.BlockCounts[0] = 0;
+        game.Run("click Btn_Making", "drag Square 300 700");
+        Assert.Equal(("X 0", 5), (Count("Square"), Sounds(game, "BlockO")));
     }
 
     [Fact]

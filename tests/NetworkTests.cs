@@ -123,6 +123,7 @@ public class NetworkTests
         Assert.Equal(UnityWebRequest.Result.ConnectionError, req.result);
         Assert.Contains(req.error, game.Log.ToString());
         Assert.Equal("", Wait(game, JUnityWebRequest.SendWebMessageText(M.Get, "x")));
+        Assert.Null(Wait(game, JUnityWebRequest.SendWebMessage(M.Get, "x")));
     }
 
     class Listener : JWebListener

@@ -129,13 +129,13 @@ namespace Zensator
         public static int RandomRange(int min, int max) => UnityEngine.Random.Range(min, max);
 
         /// <summary>
-        /// Keeps the child's local position, rotation and scale under the new parent; a transform is never its own parent.
+        /// Puts the child at the parent's origin, unturned, keeping its local scale.
         /// </summary>
         public static void SetParent(Transform parent, Transform child)
         {
-            if (parent == child)
-                return;
             child.SetParent(parent, false);
+            child.localPosition = Vector3.zero;
+            child.localRotation = Quaternion.identity;
         }
 
         /// <summary>

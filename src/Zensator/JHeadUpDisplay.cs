@@ -92,8 +92,8 @@ namespace Zensator
             if (null == _canvas_group)
                 _canvas_group = gameObject.GetOrAddComponent<CanvasGroup>();
             _canvas_group.alpha = alpha;
-            // Deactivating at zero alpha also stops this LateUpdate until SetAlpha is called again
-            // with a positive value.
+            // Deactivating at zero alpha also stops this LateUpdate until the canvas's distance
+            // fade calls SetAlpha again with a positive value.
             gameObject.SetActive(alpha > 0f);
         }
     }

@@ -43,14 +43,14 @@ namespace Zensator.DinoBlock
 
     internal DbFurniture Instantiate(Vector3 position, Quaternion rotation, Transform parentTM = null)
     {
-      // Clones this object; the clone keeps template components and is activated even if the
-      // template was inactive.
+      // Clones this object as the model of a new furniture object; the clone keeps template
+      // components and is activated even if the template was inactive.
       var go = Instantiate(this.gameObject);
       go.SetActive(true);
-      var f = go.GetOrAddComponent<DbFurniture>();
+      var f = new GameObject(go.name).AddComponent<DbFurniture>();
       f.AssetName = AssetName;
       f.AttachModel(go, true);
-      // Without a parent argument the clone goes beside the template.
+      // Without a parent argument the furniture goes beside the template.
       f.transform.SetParent(parentTM ?? this.transform.parent);
       f.transform.localPosition = position;
       f.transform.localRotation = rotation;
@@ -71,7 +71,7 @@ namespace Zensator.DinoBlock
     {
       if (null != _boundingBox)
       {
-        Destroy(_boundingBox);
+        DestroyImmediate(_boundingBox);
       }
 
       JUtil.SetParent(transform, modelGO.transform);

@@ -46,10 +46,17 @@ namespace Zensator.DinoBlock
 
     public void OnDrag(PointerEventData eventData)
     {
+      if (null == _obj_drag)
+        return;
       _obj_drag.transform.position =  Input.mousePosition;
     }
     public void OnBeginDrag(PointerEventData eventData)
     {
+      // No block is taken when none is left.
+      _obj_drag = null;
+      if (TempCount <= 0)
+        return;
+
       // Prefab path is built from this object's name, so prefab and list item names must match.
       _obj_drag = Instantiate(ResourceManager.LoadGameObject($"04. Prefab/Drag{this.name}"), FurnitureMakingPlayGroundRoot._global_tm).GetComponent<Drag_Block>();
       if (null == _obj_drag)
@@ -60,6 +67,9 @@ namespace Zensator.DinoBlock
     }
     public void OnEndDrag(PointerEventData eventData)
     {
+      if (null == _obj_drag)
+        return;
+
       // On success the count stays decremented because the block was used.
       if (DotLine_Block.CheckToZone(Input.mousePosition, _type))
       {

@@ -35,8 +35,9 @@ namespace Zensator.DinoBlock
         var delta = Input.mousePosition - _lastTouchPosition;
         _lastTouchPosition = Input.mousePosition;
 
-        // Horizontal pixel delta times RotSpeed gives degrees; 2 px at 100 turns 200 degrees.
-        transform.Rotate(Vector3.up, delta.x * RotSpeed);
+        // Horizontal pixel delta times RotSpeed times the frame time gives degrees; at 60 frames a
+        // second, 3 px at 100 turn 5 degrees.
+        transform.Rotate(Vector3.up, delta.x * RotSpeed * Time.deltaTime);
 
         if (Input.GetMouseButton(0) == false)
         {

@@ -256,9 +256,12 @@ namespace Zensator.Network
                     return "";
             }
 
-            DownloadHandler handler = await JUnityWebRequest.SendWebRequest(req);
+            using (req)
+            {
+                DownloadHandler handler = await JUnityWebRequest.SendWebRequest(req);
 
-            return handler != null ? handler.text : "";
+                return handler != null ? handler.text : "";
+            }
         }
 
         public async static Task<string> SendWebMessage(eWebRequestMethod method_type, string method_name, params string[] parameters)
@@ -325,11 +328,16 @@ namespace Zensator.Network
                     return "";
             }
 
-            // If data1 matched none of the expected types, req is still null when it is passed on
-            // here.
-            DownloadHandler handler = await JUnityWebRequest.SendWebRequest(req);
+            // If data1 matched none of the expected types, nothing is sent.
+            if (null == req)
+                return "";
 
-            return handler != null ? handler.text : "";
+            using (req)
+            {
+                DownloadHandler handler = await JUnityWebRequest.SendWebRequest(req);
+
+                return handler != null ? handler.text : "";
+            }
         }
 
         public async static Task<string> SendWebMessage(eWebRequestMethod method_type, string method_name, object data1, object data2 = null)
@@ -384,13 +392,13 @@ namespace Zensator.Network
         }
 
         /// <summary>
-        /// Expects a JSON array whose first element is the message string; malformed JSON or an
-        /// empty array throws here, unlike the generic overload.
+        /// Expects a JSON array whose first element is the message string; an empty answer gives
+        /// null, while malformed JSON or an empty array throws here, unlike the generic overload.
         /// </summary>
         public static string ParseWebResponse(string request)
         {
             var request_obj = JsonConvert.DeserializeObject<object[]>(request);
-            return request_obj[0] as string;
+            return request_obj?[0] as string;
         }
 
         public static (string, T) ParseWebResponse<T>(string response)
