@@ -74,9 +74,9 @@ public class FrameworkTests
         (window.LoadingSlider = new GameObject("Bar").AddComponent<Slider>()).value = 0.5f;
         window.LoadingPercent = new GameObject("Percent").AddComponent<Text>();
         Assert.Same(window, Done(found));
-        Assert.False(wm.IsOpend<JWindow_Loading>());
+        Assert.False(wm.IsOpened<JWindow_Loading>());
         wm.OpenWindow<JWindow_Loading>();
-        Assert.True(wm.IsOpend<JWindow_Loading>());
+        Assert.True(wm.IsOpened<JWindow_Loading>());
         Assert.Same(rect, canvas.GetChild(canvas.childCount - 1));
         Assert.True(rect.offsetMin == Vector2.zero && rect.offsetMax == Vector2.zero && rect.localScale == Vector3.one);
         Assert.Equal((0f, "0 %"), (window.LoadingSlider.value, window.LoadingPercent.text));

@@ -21,7 +21,7 @@ public class QuizTests
     static DbScene_Quiz Scene => (DbScene_Quiz)JScene.Current;
 
     /// <summary>Question n (0-based) of the stage, from the game's own table.</summary>
-    static DataInfo_Quiz Q(int stage, int n) => DataInfoManager.Instance._quiz_dic[DbNetDataCenter.User.GetQuziIndex(stage) + n];
+    static DataInfo_Quiz Q(int stage, int n) => DataInfoManager.Instance._quiz_dic[DbNetDataCenter.User.GetQuizIndex(stage) + n];
 
     static int Right(int stage, int n) => Q(stage, n)._answer_index + 1;
 

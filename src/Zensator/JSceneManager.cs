@@ -110,14 +110,14 @@ namespace Zensator
                         yield break;
                     }
 
-                    yield return JSingleton<JWindowManager>.Instance.corotuine_fadeIn(1f);
+                    yield return JSingleton<JWindowManager>.Instance.coroutine_fadeIn(1f);
 
                     if (ActiveScene != null) ActiveScene.gameObject.SetActive(false);
             ActiveScene = scene;
             if (scene != null) scene.gameObject.SetActive(true);
 
                     yield return new WaitForSeconds(0.5f);
-                    yield return JSingleton<JWindowManager>.Instance.corotuine_fadeOut(1f);
+                    yield return JSingleton<JWindowManager>.Instance.coroutine_fadeOut(1f);
                 }
 
     }

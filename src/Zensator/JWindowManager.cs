@@ -102,7 +102,7 @@ namespace Zensator
             return window;
         }
 
-        public bool IsOpend<T>() where T : JWindow_base
+        public bool IsOpened<T>() where T : JWindow_base
         {
             var window = this.FindWindow<T>();
             // activeSelf ignores inactive parents, so a window under a hidden parent still counts
@@ -124,7 +124,7 @@ namespace Zensator
         /// <returns></returns>
         public async Task ToggleWindowAsync<T>(float x, float y) where T : JWindow_base
         {
-            if (true == this.IsOpend<T>())
+            if (true == this.IsOpened<T>())
             {
                 // Hidden rather than destroyed, so the next toggle shows the same instance.
                 this.CloseWindow<T>(false);
@@ -188,7 +188,7 @@ namespace Zensator
             }
             else
             {
-                StartCoroutine(corotuine_fadeOutIn(duration, fun_next));
+                StartCoroutine(coroutine_fadeOutIn(duration, fun_next));
             }
         }
 
@@ -200,11 +200,11 @@ namespace Zensator
             }
             else
             {
-                StartCoroutine(corotuine_fadeOutIn(duration, fun_next));
+                StartCoroutine(coroutine_fadeOutIn(duration, fun_next));
             }
         }
 
-        public System.Collections.IEnumerator corotuine_fadeOutIn(float duration, System.Action fun_next)
+        public System.Collections.IEnumerator coroutine_fadeOutIn(float duration, System.Action fun_next)
         {
             // fun_next runs only while the screen is covered, so its changes are not seen; total
             // time is twice duration plus 0.5 s, e.g. 2.5 s for duration 1.
@@ -218,22 +218,22 @@ namespace Zensator
             FadeImageCanvas.enabled = false;
         }
 
-        public System.Collections.IEnumerator corotuine_fadeIn(float duration)
+        public System.Collections.IEnumerator coroutine_fadeIn(float duration)
         {
-            // Pairs with corotuine_fadeOut, which hides the image and disables the canvas again.
+            // Pairs with coroutine_fadeOut, which hides the image and disables the canvas again.
             FadeImageCanvas.enabled = true;
             _fade_image.gameObject.SetActive(true);
             yield return _fade_image.DOFade(1, duration).WaitForCompletion();
         }
 
-        public System.Collections.IEnumerator corotuine_fadeOut(float duration)
+        public System.Collections.IEnumerator coroutine_fadeOut(float duration)
         {
             yield return _fade_image.DOFade(0, duration).WaitForCompletion();
             _fade_image.gameObject.SetActive(false);
             FadeImageCanvas.enabled = false;
         }
 
-        public System.Collections.IEnumerator corotuine_fadeOutIn2(float duration)
+        public System.Collections.IEnumerator coroutine_fadeOutIn2(float duration)
         {
             FadeImageCanvas.enabled = true;
             yield return _fade_image.DOFade(1, duration);

@@ -149,7 +149,7 @@ namespace Zensator.DinoBlock
 
       // Example: base index 100 and offset 3 gives quiz 103; the dictionary lookup throws if that
       // key is absent.
-      var index = DbNetDataCenter.User.GetQuziIndex(stage) + QuizIndex.Dequeue();
+      var index = DbNetDataCenter.User.GetQuizIndex(stage) + QuizIndex.Dequeue();
       // Shows the question just dealt; after the first Dequeue 24 remain, giving "(1 / 25)".
       QuizNumber.text = string.Format("({0} / 25)", 25 - QuizIndex.Count);
       var csv = DataInfoManager.Instance._quiz_dic[index];

@@ -52,7 +52,7 @@ namespace Zensator.DinoBlock
         /// Quiz key base, e.g. grade 3 stage 2 gives 3 * 10000 + 1000 * 2 = 32000; stages up to 9
         /// keep keys inside one grade's range.
         /// </summary>
-        public int GetQuziIndex(int stage)
+        public int GetQuizIndex(int stage)
         {
             return SchoolClass * 10000 + 1000 * stage;
         }
