@@ -44,13 +44,13 @@ namespace Zensator
             if (_fadeDistance > 0f)
             {
                 //distance fade
-                var ccam_pos = _camera.transform.position;
+                var cam_pos = _camera.transform.position;
                 foreach (var hud in _huds)
                 {
                     // Measured at the point the label follows: an Overlay2D label sits at screen
                     // pixels, and a hidden label no longer moves.
                     var hud_pos = null == hud.TargetTM ? hud.transform.position : hud.TargetTM.position + new Vector3(0f, hud.OffsetYPos, 0f);
-                    var from_cam = (ccam_pos - hud_pos).magnitude;
+                    var from_cam = (cam_pos - hud_pos).magnitude;
                     // Alpha ramps up over the 2 units past _fadeDistance and is clamped; with 10,
                     // a label at 10 or closer gets 0, at 11 gets 0.5, from 12 on gets 1.
                     var alpha = Mathf.InverseLerp(_fadeDistance, _fadeDistance + 2f, from_cam);

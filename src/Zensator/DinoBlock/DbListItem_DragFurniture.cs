@@ -20,7 +20,7 @@ namespace Zensator.DinoBlock
     /// Static, so all items share the last hit; OnEndDrag reads the hit stored by OnDrag.
     /// </summary>
     private static RaycastHit _hit;
-    private bool _is_NotBath;
+    private bool _can_place;
 
     public void Init(string key)
     {
@@ -55,11 +55,11 @@ namespace Zensator.DinoBlock
           _dragObj.transform.position = cellCenterPos._pos;
 
           // True means the pointer is on a valid cell and the object may be placed.
-          _is_NotBath = true;
+          _can_place = true;
         }
         else
         {
-          _is_NotBath = false;
+          _can_place = false;
         }
       }
       else
@@ -67,13 +67,13 @@ namespace Zensator.DinoBlock
         if (_dragObj.activeSelf)
           _dragObj.SetActive(false);
 
-        _is_NotBath = false;
+        _can_place = false;
       }
     }
     public void OnEndDrag(PointerEventData eventData)
     {
       _SelectFrame.gameObject.SetActive(false);
-      if (false == _is_NotBath)
+      if (false == _can_place)
       {
         Destroy(_dragObj);
         return;

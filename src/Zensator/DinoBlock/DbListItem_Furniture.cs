@@ -27,18 +27,18 @@ namespace Zensator.DinoBlock
     {
       // Throws if the name has no underscore.
       ItemIndex = this.name.Split('_')[1];
-      var asd = DataInfoManager.Instance._furniture_dic[ItemIndex];
-      ItemName = asd._name;
-      MaxCount = asd.max_count;
+      var info = DataInfoManager.Instance._furniture_dic[ItemIndex];
+      ItemName = info._name;
+      MaxCount = info.max_count;
       Button_Making = this.GetComponent<Button>();
       Button_Making.onClick.AddListener(OnClick_Item);
       Image_Icon = this.transform.GetChild(0).GetComponent<Image>();
       Name = this.transform.GetChild(1).GetComponent<Text>();
       Name.text = ItemName;
-      NeedBlock0_Count = asd.block0_count;
-      NeedBlock1_Count = asd.block1_count;
-      NeedBlock2_Count = asd.block2_count;
-      NeedBlock3_Count = asd.block3_count;
+      NeedBlock0_Count = info.block0_count;
+      NeedBlock1_Count = info.block1_count;
+      NeedBlock2_Count = info.block2_count;
+      NeedBlock3_Count = info.block3_count;
     }
 
     public override void OnEnable()

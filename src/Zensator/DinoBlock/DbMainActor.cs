@@ -22,8 +22,8 @@ namespace Zensator.DinoBlock
       if (Input.GetMouseButtonDown(0))
       {
         // Any collider hit starts the drag, not only this actor's.
-        var ra = Camera.main.ScreenPointToRay(Input.mousePosition);
-        if (Physics.Raycast(ra, out hit))
+        var ray = Camera.main.ScreenPointToRay(Input.mousePosition);
+        if (Physics.Raycast(ray, out hit))
         {
           _lastTouchPosition = Input.mousePosition;
           _selected = true;

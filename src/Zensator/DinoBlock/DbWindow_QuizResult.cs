@@ -44,9 +44,9 @@ namespace Zensator.DinoBlock
     /// </summary>
     public void SetRewardBlock(bool isBonus, params eBlockType[] blocks)
     {
-      var coll = RewardRoot.childCount;
+      var child_count = RewardRoot.childCount;
       var count = blocks.Length;
-      for (int i = 0; i < coll; i++)
+      for (int i = 0; i < child_count; i++)
       {
         var child = RewardRoot.GetChild(i);
         if(count <= i)

@@ -38,10 +38,10 @@ namespace Zensator.DinoBlock
             _button_RollBack.onClick.AddListener(() => { JSoundManager.Instance.PlayEffect2("Click", 1.0f, 1); });
             _button_RollBack.onClick.AddListener(rollBack);
 
-            Vector3 screenToViewportPoint = JSceneManager.Instance._cam.WorldToViewportPoint(target.transform.position);
+            Vector3 viewportPoint = JSceneManager.Instance._cam.WorldToViewportPoint(target.transform.position);
             // Maps viewport 0..1 onto a 1920x1080 space centred at the origin. Viewport (0.5, 0.5)
             // becomes (0, 0) and (1, 1) becomes (960, 540).
-            Vector3 moveVec = new Vector3(screenToViewportPoint.x * 1920 - 960, screenToViewportPoint.y * 1080 - 540, 0);
+            Vector3 moveVec = new Vector3(viewportPoint.x * 1920 - 960, viewportPoint.y * 1080 - 540, 0);
 
             // Caps how low the buttons can sit, at -400.
             if (moveVec.y < -400)

@@ -55,9 +55,9 @@ namespace Zensator.DinoBlock
                 if (false == data.IsEmpty)
                     continue;
 
-                float sqrMagY = (data._pos - targetPos).sqrMagnitude;
-                if (sqrMagY < min_dis) {
-                    min_dis = sqrMagY;
+                float sqr_dis = (data._pos - targetPos).sqrMagnitude;
+                if (sqr_dis < min_dis) {
+                    min_dis = sqr_dis;
                     result = data;
                 }
             }

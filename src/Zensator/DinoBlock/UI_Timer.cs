@@ -43,17 +43,17 @@ namespace Zensator.DinoBlock {
 
             // For 125.7 s, (int) gives 125, so minutes are 2 and seconds 5, shown as "02:05".
             // Minutes wrap at 60.
-            int _num = (int)_time / 60 % 60;
-            if (_num < 10) {
+            int minutes = (int)_time / 60 % 60;
+            if (minutes < 10) {
                 _builder.Append("0");
             }
-            _builder.Append(_num);
+            _builder.Append(minutes);
             _builder.Append(":");
 
 
-            int _num2 = (int)_time % 60;
-            if (_num2 < 10) _builder.Append("0");
-            _builder.Append(_num2);
+            int seconds = (int)_time % 60;
+            if (seconds < 10) _builder.Append("0");
+            _builder.Append(seconds);
 
             _text_time.text = _builder.ToString();
         }
@@ -78,17 +78,17 @@ namespace Zensator.DinoBlock {
                     JEventHandler.ExecuteEvent("QuizTimeOut");
                 }
 
-                int _num = (int)_time / 60 % 60;
-                if (_num < 10) {
+                int minutes = (int)_time / 60 % 60;
+                if (minutes < 10) {
                     _builder.Append("0");
                 }
-                _builder.Append(_num);
+                _builder.Append(minutes);
                 _builder.Append(":");
 
 
-                int _num2 = (int)_time % 60;
-                if (_num2 < 10) _builder.Append("0");
-                _builder.Append(_num2);
+                int seconds = (int)_time % 60;
+                if (seconds < 10) _builder.Append("0");
+                _builder.Append(seconds);
 
                 _text_time.text = _builder.ToString();
             }

@@ -395,10 +395,10 @@ namespace Zensator.Network
         /// Expects a JSON array whose first element is the message string; an empty answer gives
         /// null, while malformed JSON or an empty array throws here, unlike the generic overload.
         /// </summary>
-        public static string ParseWebResponse(string request)
+        public static string ParseWebResponse(string response)
         {
-            var request_obj = JsonConvert.DeserializeObject<object[]>(request);
-            return request_obj?[0] as string;
+            var response_obj = JsonConvert.DeserializeObject<object[]>(response);
+            return response_obj?[0] as string;
         }
 
         public static (string, T) ParseWebResponse<T>(string response)
@@ -410,11 +410,11 @@ namespace Zensator.Network
             {
                 // Element 1 is re-serialized with ToString and parsed again as T, e.g. ["ok",
                 // {"Name":"a"}] gives ("ok", object with Name "a").
-                var request_obj = JsonConvert.DeserializeObject<object[]>(response);
-                message = request_obj[0] as string;
+                var response_obj = JsonConvert.DeserializeObject<object[]>(response);
+                message = response_obj[0] as string;
 
-                if (request_obj.Length > 1)
-                    data = JsonConvert.DeserializeObject<T>(request_obj[1].ToString());
+                if (response_obj.Length > 1)
+                    data = JsonConvert.DeserializeObject<T>(response_obj[1].ToString());
                 else
                     data = default;
             }
