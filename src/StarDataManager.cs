@@ -61,7 +61,7 @@ public class StarDataManager : MonoBehaviour
             {
                 for (int j = 0; j < MAX_LEVEL; j++)
                 {
-                    StarDatas[a, i, j] = (int)jsonData["grade" + (a + 1).ToString()]["stage" + (i + 1).ToString()][j];
+                    StarDatas[a, i, j] = jsonData["grade" + (a + 1).ToString()]["stage" + (i + 1).ToString()][j];
                 }
             }
         }
@@ -107,9 +107,9 @@ public class StarDataManager : MonoBehaviour
         {
             ResultNode["grade" + (grade + 1).ToString()]["stage" + (stage + 1).ToString()] = new JSONArray();
 
-            // A new stage array is seeded with five zeros, matching MAX_LEVEL, so index level
-            // exists before it is written.
-            for (int i = 0; i < 5; i++)
+            // A new stage array is seeded with MAX_LEVEL zeros, so index level exists before it
+            // is written.
+            for (int i = 0; i < MAX_LEVEL; i++)
             {
                 ResultNode["grade" + (grade + 1).ToString()]["stage" + (stage + 1).ToString()].Add(0);
             }

@@ -241,7 +241,7 @@ namespace Zensator
             {
                 if (btn.transform.parent == null)
                 {
-                    continue; ;
+                    continue;
                 }
                 var parent = btn.transform.parent.gameObject;
                 if (!_button_groups.ContainsKey(parent.name))
@@ -272,7 +272,7 @@ namespace Zensator
         {
             // Instantiated unparented first, so SetParent keeps world position; resetTM then moves
             // it to the parent's origin at unit scale.
-            GameObject go = GameObject.Instantiate(prefab, Vector3.zero, Quaternion.identity) as GameObject;
+            GameObject go = GameObject.Instantiate(prefab, Vector3.zero, Quaternion.identity);
 
             // May be null if the prefab lacks T; the item is still parented and the null is
             // returned.
@@ -282,7 +282,7 @@ namespace Zensator
             if (resetTM)
             {
                 go.transform.localPosition = Vector3.zero;
-                go.transform.localScale = new Vector3(1f, 1f, 1f);
+                go.transform.localScale = Vector3.one;
             }
 
             return comp;

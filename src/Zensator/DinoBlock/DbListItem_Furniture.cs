@@ -63,7 +63,7 @@ namespace Zensator.DinoBlock
           NeedBlock3_Count <= DbNetDataCenter.User.BlockCounts[3])
       {  
         IsMake = true;
-        return new Color(1f, 1f, 1f, 1f);
+        return Color.white;
       }
       else
       {

@@ -108,14 +108,12 @@ namespace Zensator.DinoBlock
     }
 
     /// <summary>
-    /// Only the count of the array is used; the queue ends up holding 0..24 in order, so questions
-    /// are not shuffled.
+    /// The queue holds 0..24 in order, so questions are not shuffled.
     /// </summary>
     public void StartQuiz()
     {
       QuizIndex.Clear();
-      int[] indices = new int[25];
-      for (int i = 0; i < indices.Length; i++)
+      for (int i = 0; i < 25; i++)
       {
         QuizIndex.Enqueue(i);
       }
@@ -212,11 +210,8 @@ namespace Zensator.DinoBlock
       }
       else
       {
-        if (!answer)
-        {
-          JSoundManager.Instance.PlayEffect2("X", 1.9f, 1);
-          Text_Explanation.text = wrongText;
-        }
+        JSoundManager.Instance.PlayEffect2("X", 1.9f, 1);
+        Text_Explanation.text = wrongText;
       }
     }
 

@@ -13,7 +13,7 @@ namespace Zensator.DinoBlock
     public override void Init()
     {
       // Assumes at least six Level_Stars; stars use zero-based index while stages use 1-based.
-      for (int i = 0; i < 6; i++)
+      for (int i = 0; i < StarDataManager.MAX_STAGE; i++)
         Level_Stars[i].Initinfo(i);
     }
     public void Awake()

@@ -14,7 +14,7 @@ namespace Zensator.DinoBlock
 
         public ColPoint(Vector3 pos, Vector3 dir) {
             this._pos = pos;
-            this._dir = Vector3.Cross(dir.normalized, new Vector3(0, 0, 1));
+            this._dir = Vector3.Cross(dir.normalized, Vector3.forward);
         }
 
         public bool IsInside(Vector3 mousePos) {

@@ -16,10 +16,10 @@ namespace Zensator.DinoBlock
         {
             // All four grade files load into one dictionary, so quiz keys must not repeat across
             // files.
-            CsvParser.Load<int, DataInfo_Quiz>(_quiz_dic as IDictionary, "Q3", _rootpath, false, false);
-            CsvParser.Load<int, DataInfo_Quiz>(_quiz_dic as IDictionary, "Q4", _rootpath, false, false);
-            CsvParser.Load<int, DataInfo_Quiz>(_quiz_dic as IDictionary, "Q5", _rootpath, false, false);
-            CsvParser.Load<int, DataInfo_Quiz>(_quiz_dic as IDictionary, "Q6", _rootpath, false, false);
+            CsvParser.Load<int, DataInfo_Quiz>(_quiz_dic, "Q3", _rootpath, false, false);
+            CsvParser.Load<int, DataInfo_Quiz>(_quiz_dic, "Q4", _rootpath, false, false);
+            CsvParser.Load<int, DataInfo_Quiz>(_quiz_dic, "Q5", _rootpath, false, false);
+            CsvParser.Load<int, DataInfo_Quiz>(_quiz_dic, "Q6", _rootpath, false, false);
         }
     }
 }
