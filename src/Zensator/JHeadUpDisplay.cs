@@ -23,6 +23,10 @@ namespace Zensator
         public JHeadUpDisplayCanvas HudCanvas => _hudCanvas;
         public Transform TargetTM => _targetTM;
         public eHudType HudType => _hudCanvas.HudType;
+        /// <summary>
+        /// The point the label follows: the target raised by the offset.
+        /// </summary>
+        public Vector3 FollowedPosition => _targetTM.position + new Vector3(0f, _offsetYPos, 0f);
 
         /// <summary>
         /// parentTM defaults to the canvas's own transform; the initialized event fires only after
@@ -50,8 +54,7 @@ namespace Zensator
             if (null == _targetTM)
                 return;
 
-            var pos = _targetTM.position;
-            pos.y += _offsetYPos;
+            var pos = FollowedPosition;
 
             // The camera is picked up from Camera.main the first time it is needed, if none was
             // given.

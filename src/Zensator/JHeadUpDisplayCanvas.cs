@@ -49,7 +49,7 @@ namespace Zensator
                 {
                     // Measured at the point the label follows: an Overlay2D label sits at screen
                     // pixels, and a hidden label no longer moves.
-                    var hud_pos = null == hud.TargetTM ? hud.transform.position : hud.TargetTM.position + new Vector3(0f, hud.OffsetYPos, 0f);
+                    var hud_pos = null == hud.TargetTM ? hud.transform.position : hud.FollowedPosition;
                     var from_cam = (cam_pos - hud_pos).magnitude;
                     // Alpha ramps up over the 2 units past _fadeDistance and is clamped; with 10,
                     // a label at 10 or closer gets 0, at 11 gets 0.5, from 12 on gets 1.
