@@ -222,8 +222,11 @@ public class FrameworkComponentTests
         DotLine_Block.ClearBlocks();
         var square = Zone<DotLine_Block>(eBlockType.Square, 100, 40);
         var round = Zone<DotLine_Block_Half_Circle>(eBlockType.HalfCircle, 500, 100);
-        Assert.Equal("10010", string.Concat(new[] { (square, 130, 70), (square, 150, 100), (square, 140, 100), (round, 540, 140), (round, 570, 100) }
-            .Select(c => c.Item1.CheckToZone(new Vector3(c.Item2, c.Item3, 0)) ? 1 : 0)));
+        Assert.True(square.CheckToZone(new Vector3(130, 70, 0)));
+        Assert.False(square.CheckToZone(new Vector3(150, 100, 0)));
+        Assert.False(square.CheckToZone(new Vector3(140, 100, 0)));
+        Assert.True(round.CheckToZone(new Vector3(540, 140, 0)));
+        Assert.False(round.CheckToZone(new Vector3(570, 100, 0)));
         Assert.False(DotLine_Block.CheckToZone(new Vector3(500, 100, 0), eBlockType.Square));
 
         int made = 0;
